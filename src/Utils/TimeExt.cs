@@ -8,7 +8,7 @@ namespace Launcher.Extension.Utils
         /// time is a tick count in 100-ns units since 0001-01-01. Non-numeric input throws
         /// FormatException.
         /// </summary>
-        public static DateTime ConvertFromTicks(string time)
+        public static DateTime ConvertFromTicks(this string time)
         {
             if (Int64.TryParse(time, out long num))
             {
