@@ -28,8 +28,8 @@ namespace Launcher.Extension.Utils
         public static String NameFolder { get; internal set; } = "Launcher";
         public static Dictionary<string, string> Versions { get => versions; }
         /// <summary>
-        /// The list is downloaded once, during type initialisation. If that fails, every later use
-        /// of this class throws TypeInitializationException.
+        /// The list is downloaded once, during type initialisation, from LAUNCHER_VERSIONS_URL when
+        /// set. If that fails, every later use of this class throws TypeInitializationException.
         /// </summary>
         static Dictionary<string, string> versions = ParseVersions();
 
@@ -303,7 +303,7 @@ namespace Launcher.Extension.Utils
         static Dictionary<string, string> ParseVersions()
         {
             Dictionary<string, string> versions = new Dictionary<string, string>();
-            var strings = new WebClient().DownloadString("https://data.example/RustInformation/main/Versions.txt").Split('\n');
+            var strings = new WebClient().DownloadString(Environment.GetEnvironmentVariable("LAUNCHER_VERSIONS_URL") ?? "https://data.example/RustInformation/main/Versions.txt").Split('\n');
             foreach (var item in strings)
             {
                 if (string.IsNullOrEmpty(item))
