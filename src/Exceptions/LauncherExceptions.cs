@@ -34,11 +34,13 @@ namespace Launcher.Extension.Exceptions
 
     public class NoSteamException : Exception
     {
-        /// <summary>
-        /// This field hides Exception.Message instead of overriding it, so code that catches
-        /// Exception sees the default text.
-        /// </summary>
-        public string Message = "(Need working steam) Отсуствует стим или не запущен.";
+        public override string Message
+        {
+            get
+            {
+                return "(Need working steam) Отсуствует стим или не запущен.";
+            }
+        }
     }
 
     public class ServerImageNotParsed : Exception
@@ -47,11 +49,13 @@ namespace Launcher.Extension.Exceptions
 
     public class WebServerNotAvailable : Exception
     {
-        /// <summary>
-        /// As above, a field rather than an override, so the text is only seen through this exact
-        /// type.
-        /// </summary>
-        public string Message = "Web server is not available";
+        public override string Message
+        {
+            get
+            {
+                return "Web server is not available";
+            }
+        }
     }
 
 }

@@ -27,8 +27,7 @@ namespace Launcher.Extension.JsonModels
         public static ServerResponse GetBanResponse(string reason, DateTime dateTime)
         {
             // The ban message packs the reason and the unban moment as "reason;ticks", for example
-            // "cheats;638000000000000000". Reason and DateTimeBan split on the first ';', so a
-            // reason containing ';' would shift the ticks into the wrong slot.
+            // "cheats;638000000000000000". The ticks follow the last ';', so a reason may hold ';'.
             string web_message = reason + ";" + dateTime.Ticks;
 
             return new ServerResponse(StatusCode.BAN, web_message);
@@ -51,15 +50,15 @@ namespace Launcher.Extension.JsonModels
         /// <summary>
         /// If banned get reason ban
         /// </summary>
-        public string Reason => StatusMessage.Split(';')[0];
+        public string Reason => StatusMessage.LastIndexOf(';') < 0 ? StatusMessage : StatusMessage.Remove(StatusMessage.LastIndexOf(';'));
         /// <summary>
         /// If banned get time unBan
         /// </summary>
-        public DateTime DateTimeBan => StatusMessage.Split(';')[1].ConvertFromTicks();
+        public DateTime DateTimeBan => StatusMessage.Substring(StatusMessage.LastIndexOf(';') + 1).ConvertFromTicks();
         /// <summary>
-        /// If banned get time unBan convert to "dd.MM.yyyy mm:HH"
+        /// If banned get time unBan convert to "dd.MM.yyyy HH:mm"
         /// </summary>
-        public string DateBan => StatusMessage.Split(';')[1].ConvertFromTicks().ToString("dd.MM.yyyy mm:HH");
+        public string DateBan => DateTimeBan.ToString("dd.MM.yyyy HH:mm");
 
         /// <summary>
         /// Produces, for example, "BAN:cheats;638000000000000000".

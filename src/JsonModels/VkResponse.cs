@@ -72,21 +72,19 @@ namespace Launcher.Extension.JsonModels
 
             public DateTime GetDateTime()
             {
-                // The date is in Unix seconds and converted as UTC, so it is not shifted to local
-                // time.
-                return DateTimeOffset.FromUnixTimeSeconds(date).DateTime;
+                // The date is in Unix seconds, shown in local time as GetTimeName measures it.
+                return DateTimeOffset.FromUnixTimeSeconds(date).LocalDateTime;
             }
             public string GetTimeName(DateTime date)
             {
-                // A post exactly 24 hours old matches no branch and gets an empty label, the same
-                // as posts older than 72 hours.
+                // Posts older than 72 hours get an empty label.
                 var res = DateTime.Now - date;
 
                 if (res.TotalHours < 24)
                 {
                     return "Сегодня";
                 }
-                else if((res.TotalHours > 24 && res.TotalHours <= 48))
+                else if((res.TotalHours >= 24 && res.TotalHours <= 48))
                 {
                     return "Вчера";
                 }
