@@ -17,10 +17,10 @@ namespace Launcher.Extension.Tests
                 return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
         }
 
-        static int StartGameServer()
+        static int StartGameServer(string gamePort)
         {
             int port = FreeUdpPort();
-            new Thread(() => GameServer.Program.Main(new[] { port.ToString(), "28015", "Test server", "Procedural Map",
+            new Thread(() => GameServer.Program.Main(new[] { port.ToString(), gamePort, "Test server", "Procedural Map",
                 "mp100,cp5,pls3,born1700000000", "5", "100", "headerimage=https://img.example/h.png", "url=https://site.example",
                 "world.size=3500", "description_0=Hello", "description_1=World" })) { IsBackground = true }.Start();
             Thread.Sleep(200);
@@ -30,7 +30,7 @@ namespace Launcher.Extension.Tests
         [Fact]
         public void GetInformationAsync_FillsTheServerFromInfoAndRules()
         {
-            Server server = SteamQueryParser.GetInformationAsync("236", "127.0.0.1:" + StartGameServer()).Result;
+            Server server = SteamQueryParser.GetInformationAsync("236", "127.0.0.1:" + StartGameServer("28015")).Result;
 
             Assert.True(server.IsEnabled);
             Assert.Equal("Test server", server.Name);
@@ -59,14 +59,15 @@ namespace Launcher.Extension.Tests
         }
 
         [Fact]
-        public void ServerInfo_ParseInformation_TakesOnlineFromTheQuery()
+        public void ServerInfo_ParseInformation_TakesOnlineFromTheQuery_AndTheQueryPortPastTheSignedRange()
         {
-            var info = new LauncherInformation.ServerInfo { Ip = "127.0.0.1", QueryPort = StartGameServer() };
+            int queryPort = StartGameServer("40000");
+            var info = new LauncherInformation.ServerInfo { Ip = "127.0.0.1", QueryPort = queryPort };
             info.ParseInformation();
 
             Assert.Equal(5, info.Online);
             Assert.Equal(100, info.MaxOnline);
-            Assert.True(info.Info.IsEnabled);
+            Assert.Equal("127.0.0.1:" + queryPort, info.Info.IP);
         }
     }
 }

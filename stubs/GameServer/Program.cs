@@ -49,7 +49,7 @@ namespace GameServer
                 writer.Write(new byte[] { 0, (byte)'d', (byte)'l', 0, 1 });
                 WriteString(writer, "1.0");
                 writer.Write((byte)0xA0);
-                writer.Write(short.Parse(args[1]));
+                writer.Write(ushort.Parse(args[1]));
                 WriteString(writer, args[4]);
             }
             else if (request.Length == 9 && request[4] == 0x56 && request.Skip(5).SequenceEqual(Challenge))
