@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Launcher.Extension.Tests
@@ -26,7 +27,7 @@ namespace Launcher.Extension.Tests
         static string Crc(byte[] data) => Force.Crc32.Crc32Algorithm.Compute(data).ToString("x8");
 
         [Fact]
-        public void Start_DownloadsWhatDiffers_KeepsTheRest_AndStartsTheGame()
+        public void Start_HoldsWhilePaused_DownloadsWhatDiffers_KeepsTheRest_AndStartsTheGame()
         {
             byte[] client = File.ReadAllBytes(GameFolderFixture.RustClient);
             var served = new Dictionary<string, byte[]>
@@ -59,11 +60,24 @@ namespace Launcher.Extension.Tests
             using (ClientDownloader downloader = new ClientDownloader(url, game))
             {
                 downloader.UpdatedStatusProgress += statuses.Enqueue;
+                bool fetchedWhilePaused = true;
+                downloader.UpdatedStatusProgress += status =>
+                {
+                    if (status != Status.CheckAndUpdateClient)
+                        return;
+                    downloader.Pause();
+                    Task.Delay(500).ContinueWith(_ =>
+                    {
+                        fetchedWhilePaused = File.Exists(Path.Combine(game, "missing.dat"));
+                        downloader.Resume();
+                    });
+                };
                 downloader.UpdatedDownloadProgress += (percent, speed) => progress.Enqueue(percent);
                 downloader.Start();
 
                 Assert.True(GameFolderFixture.WaitForFile(Path.Combine(game, "arguments.txt")));
                 Assert.True(GameFolderFixture.WaitForFile(Path.Combine(game, "client.version")));
+                Assert.False(fetchedWhilePaused);
             }
 
             Assert.Equal(client, File.ReadAllBytes(Path.Combine(game, "RustClient.exe")));
