@@ -5,6 +5,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Launcher.Extension.Tests
@@ -28,9 +29,9 @@ namespace Launcher.Extension.Tests
         }
 
         [Fact]
-        public void GetInformationAsync_FillsTheServerFromInfoAndRules()
+        public async Task GetInformationAsync_FillsTheServerFromInfoAndRules()
         {
-            Server server = SteamQueryParser.GetInformationAsync("236", "127.0.0.1:" + StartGameServer("28015")).Result;
+            Server server = await SteamQueryParser.GetInformationAsync("236", "127.0.0.1:" + StartGameServer("28015"));
 
             Assert.True(server.IsEnabled);
             Assert.Equal("Test server", server.Name);
@@ -48,10 +49,10 @@ namespace Launcher.Extension.Tests
         }
 
         [Fact]
-        public void GetInformationAsync_GivesTheBareServerWhenNothingAnswers()
+        public async Task GetInformationAsync_GivesTheBareServerWhenNothingAnswers()
         {
             string address = "127.0.0.1:" + FreeUdpPort();
-            Server server = SteamQueryParser.GetInformationAsync("236", address).Result;
+            Server server = await SteamQueryParser.GetInformationAsync("236", address);
 
             Assert.False(server.IsEnabled);
             Assert.Equal(address, server.IP);
