@@ -26,7 +26,7 @@ namespace Launcher.Extension.Tests
         public static readonly byte[] GameAssembly = Encoding.ASCII.GetBytes("game assembly 236");
         public readonly string Root = Path.Combine(Path.GetTempPath(), "launcher-tests-" + Guid.NewGuid().ToString("N"));
         public string ConfigFolder => Path.Combine(Root, "config", "Launchers", "Launcher");
-        public static string RustClient => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RustClient.exe");
+        public static string RustClient => Path.Combine(Path.GetDirectoryName(typeof(GameFolderFixture).Assembly.Location), "RustClient.exe");
 
         public GameFolderFixture()
         {
