@@ -18,11 +18,11 @@ namespace Launcher.Extension.Tests
                 return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
         }
 
-        static int StartGameServer(string gamePort)
+        static int StartGameServer(string gamePort, string keywords = "mp100,cp5,pls3,born1700000000")
         {
             int port = FreeUdpPort();
             new Thread(() => GameServer.Program.Main(new[] { port.ToString(), gamePort, "Test server", "Procedural Map",
-                "mp100,cp5,pls3,born1700000000", "5", "100", "headerimage=https://img.example/h.png", "url=https://site.example",
+                keywords, "5", "100", "headerimage=https://img.example/h.png", "url=https://site.example",
                 "world.size=3500", "description_0=Hello", "description_1=World" })) { IsBackground = true }.Start();
             Thread.Sleep(200);
             return port;
@@ -46,6 +46,11 @@ namespace Launcher.Extension.Tests
             Assert.Equal("https://site.example", server.Url);
             Assert.Equal(3500, server.MapSize);
             Assert.Equal("Hello" + Environment.NewLine + "World" + Environment.NewLine, server.ServerDescription);
+
+            server = await SteamQueryParser.GetInformationAsync("236", "127.0.0.1:" + StartGameServer("28015", "mp100,cp5"));
+            Assert.True(server.IsEnabled);
+            Assert.Equal("", server.WipeDate);
+            Assert.Equal(3500, server.MapSize);
         }
 
         [Fact]
@@ -69,6 +74,11 @@ namespace Launcher.Extension.Tests
             Assert.Equal(5, info.Online);
             Assert.Equal(100, info.MaxOnline);
             Assert.Equal("127.0.0.1:" + queryPort, info.Info.IP);
+
+            info = new LauncherInformation.ServerInfo { Name = "", Ip = "127.0.0.1", QueryPort = FreeUdpPort() };
+            info.ParseInformation();
+            Assert.False(info.Info.IsEnabled);
+            Assert.Null(info.Name);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Launcher.Extension.JsonModels
         {
             get
             {
-                if (Name.Length > 50)
+                if (Name?.Length > 50)
                     return Name.Remove(50) + "...";
                 return Name;
             }
@@ -137,7 +137,8 @@ namespace Launcher.Extension.JsonModels
 
         private string GetWipe()
         {
-            long startDateSeconds = long.Parse(wipeRegex.Match(Tags).Value.Replace("born", ""));
+            if (!long.TryParse(wipeRegex.Match(Tags).Value.Replace("born", ""), out long startDateSeconds))
+                return string.Empty;
             return DateTimeOffset.FromUnixTimeSeconds(startDateSeconds).ToString("dd.MM");
         }
 
