@@ -109,6 +109,8 @@ namespace Launcher.Extension.Tests
             using (GameFolderFixture.Serve(served, out string url))
             {
                 ClientFilesChecker checker = new ClientFilesChecker(url, game);
+                Assert.False(checker.CheckIsGameFilesOutdate());
+                File.WriteAllText(Path.Combine(game, "absent.dat"), "");
                 Assert.True(checker.CheckIsGameFilesOutdate());
                 File.WriteAllText(Path.Combine(game, "RustClient.exe"), "patched");
                 Assert.False(checker.CheckIsGameFilesOutdate());

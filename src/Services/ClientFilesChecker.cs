@@ -74,7 +74,7 @@ namespace Launcher.Extension.Services
                     else
                         return false;
                 }
-                CurrentFile++;
+                return false;
             }
             return true;
         }
