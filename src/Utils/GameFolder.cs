@@ -60,9 +60,9 @@ namespace Launcher.Extension.Utils
         {
             get
             {
+                ParseConfig();
                 if (CheckAndGetGameDir(out string path))
                     return path;
-                ParseConfig();
                 if (launcherConfig == null || string.IsNullOrEmpty(launcherConfig.CurrentVersion))
                     throw new InvalidGettingDirectoryGameException();
                 var folderLauncher = Path.GetDirectoryName(PathToConfig);
@@ -367,7 +367,8 @@ namespace Launcher.Extension.Utils
 
         /// <summary>
         /// The browser opens in the saved folder when there is one. The chosen folder must be empty
-        /// or hold a file containing "Client.exe" in its name.
+        /// or hold a file containing "Client.exe" in its name. A folder whose version is not
+        /// detected is kept for the current version, and returns false when none is selected.
         /// </summary>
         public static bool ChoosePathGame(bool detectVersion = false)
         {
@@ -383,6 +384,10 @@ namespace Launcher.Extension.Utils
                 if (!CheckGameDirectory(path))
                     return false;
                 DetectGame(path, out string devblog);
+                if (string.IsNullOrEmpty(devblog))
+                    devblog = launcherConfig.CurrentVersion;
+                if (string.IsNullOrEmpty(devblog))
+                    return false;
                 launcherConfig.CurrentVersion = devblog;
                 SetCurrentGame(devblog);
                 // Must come after SetCurrentGame, which selects the version and creates the entry
