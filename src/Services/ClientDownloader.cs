@@ -229,6 +229,7 @@ namespace Launcher.Extension.Services
             string url = Url.AppendUrl(new string[] { "client.version" });
             string nameFile = Path.Combine(GameFolder.PathToGame, "client.version");
             DownloadFile(url, nameFile);
+            Task.WaitAll(downloadServices.Values.Where(x => x != null).ToArray());
         }
 
         private bool IsGameStarted()
@@ -266,7 +267,8 @@ namespace Launcher.Extension.Services
 
         private void DownloadService_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            UpdateProgress(e.TotalBytesToReceive, e.ReceivedBytesSize, e.ProgressPercentage);
+            lock (downloadServices)
+                UpdateProgress(e.TotalBytesToReceive, e.ReceivedBytesSize, e.ProgressPercentage);
         }
 
         void UpdateProgress(long? totalFileSize, long totalBytesDownloaded, double? progressPercentage)

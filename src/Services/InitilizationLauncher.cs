@@ -60,6 +60,7 @@ namespace Launcher.Extension.Services
         public static void CloseLoadingScreen()
         {
             LoadingScreen.Dispatcher.Invoke(new Action(() => LoadingScreen.Hide()));
+            LoadingScreen.Dispatcher.InvokeShutdown();
         }
     }
 }

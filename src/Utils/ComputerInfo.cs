@@ -42,7 +42,7 @@ namespace Launcher.Extension.Utils
             }
             // A non-zero handle means that module is loaded into this very process, and only then
             // is it added with the value Module.
-            if (GetModuleHandle(SandBoxie).ToInt32() != 0)
+            if (GetModuleHandle(SandBoxie) != System.IntPtr.Zero)
                 ComputerInfo.Add(SandBoxie, "Module");
             return ComputerInfo;
         }

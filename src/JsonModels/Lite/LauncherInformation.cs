@@ -70,7 +70,7 @@ namespace Launcher.Extension.JsonModels.Lite
 
                     Online = Info.Online;
                     MaxOnline = Info.MaxOnline;
-                }).Wait(2000);
+                }).Wait();
             }
         }
         public class Devblog
