@@ -65,7 +65,6 @@ namespace Launcher.Extension.Utils
                     return path;
                 if (launcherConfig == null || string.IsNullOrEmpty(launcherConfig.CurrentVersion))
                     throw new InvalidGettingDirectoryGameException();
-                var folderLauncher = Path.GetDirectoryName(PathToConfig);
                 path = PathsToGames[launcherConfig.CurrentVersion].PathToGame;
                 if (!Directory.Exists(path))
                     return "";
@@ -119,7 +118,6 @@ namespace Launcher.Extension.Utils
                 ParseConfig();
                 if (launcherConfig == null || string.IsNullOrEmpty(launcherConfig.CurrentVersion))
                     throw new InvalidGettingDirectoryGameException();
-                var folderLauncher = Path.GetDirectoryName(PathToConfig);
                 return PathsToGames[launcherConfig.CurrentVersion].LaunchParameters;
             }
             set
@@ -177,10 +175,7 @@ namespace Launcher.Extension.Utils
         {
             path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             if (File.Exists(Path.Combine(path, "RustClient.exe")))
-            {
-                path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
                 return true;
-            }
             else return false;
         }
 
@@ -191,19 +186,19 @@ namespace Launcher.Extension.Utils
         public static void SetCurrentGame(string gameVer)
         {
             ParseConfig();
-            bool s = false;
+            bool needSave = false;
             //если текущая версия отличается от прописанной
             if (launcherConfig.CurrentVersion != gameVer)
-                s = true;
+                needSave = true;
             //запись текущей версии
             launcherConfig.CurrentVersion = gameVer;
             //если версии вообще нету в списке
             if (!PathsToGames.ContainsKey(gameVer))
             {
                 PathsToGames.Add(gameVer, new GameConfig(String.Empty));
-                s = true;
+                needSave = true;
             }
-            if (s == true)
+            if (needSave)
                 SaveConfig();
         }
 
@@ -310,9 +305,9 @@ namespace Launcher.Extension.Utils
                     continue;
                 string[] data = item.Split(';');
 
-                string devblog = data[0];
-                string steamDate = data[1];
-                versions.Add(devblog, steamDate);
+                string hashOrFileVersion = data[0];
+                string devblog = data[1];
+                versions.Add(hashOrFileVersion, devblog);
             }
             return versions;
         }
