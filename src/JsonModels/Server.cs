@@ -10,7 +10,7 @@ namespace Launcher.Extension.JsonModels
 {
     public class Server
     {
-        private static readonly Regex players_CountRegex = new Regex("pls*[0-9]+", RegexOptions.Compiled);
+        private static readonly Regex playersCountRegex = new Regex("pls*[0-9]+", RegexOptions.Compiled);
         private static readonly Regex steamCountRegex = new Regex("cp*[0-9]+", RegexOptions.Compiled);
         private static readonly Regex wipeRegex = new Regex("born*[0-9]+", RegexOptions.Compiled);
 
@@ -28,10 +28,9 @@ namespace Launcher.Extension.JsonModels
         {
             get
             {
-                string version = Version;
-                if (version == "new")
+                if (Version == "new")
                     return "новый";
-                return version;
+                return Version;
             }
         }
 
@@ -150,7 +149,7 @@ namespace Launcher.Extension.JsonModels
 
         private void GetCountPlayers()
         {
-            Int32.TryParse(players_CountRegex.Match(Tags).Value.Replace("pls", string.Empty), out int players);
+            Int32.TryParse(playersCountRegex.Match(Tags).Value.Replace("pls", string.Empty), out int players);
             CountServersPlayer = players;
         }
     }

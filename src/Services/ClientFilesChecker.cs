@@ -62,7 +62,6 @@ namespace Launcher.Extension.Services
             while (CurrentFile < TotalFiles)
             {
                 var currentFile = RemoteFiles.ElementAt(CurrentFile);
-                string urlToFile = Url.AppendUrl(new string[] { currentFile.Key });
                 string nameFile = GameFolder.PathToGame + currentFile.Key;
                 if (File.Exists(nameFile))
                 {

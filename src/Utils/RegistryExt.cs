@@ -54,10 +54,8 @@ namespace Launcher.Extension.Utils
                 intPtr = Marshal.AllocHGlobal(Marshal.SizeOf(ft));
                 Marshal.StructureToPtr(ft, intPtr, false);
                 Marshal.Copy(intPtr, longs, 0, 1);
-                DateTime dateTime;
                 // FromFileTime converts to local time, not UTC.
-                dateTime = DateTime.FromFileTime(longs[0]);
-                return dateTime;
+                return DateTime.FromFileTime(longs[0]);
             }
             finally
             {
