@@ -28,9 +28,9 @@ namespace Launcher.Extension.JsonModels
         {
             // The ban message packs the reason and the unban moment as "reason;ticks", for example
             // "cheats;638000000000000000". The ticks follow the last ';', so a reason may hold ';'.
-            string web_message = reason + ";" + dateTime.Ticks;
+            string message = reason + ";" + dateTime.Ticks;
 
-            return new ServerResponse(StatusCode.BAN, web_message);
+            return new ServerResponse(StatusCode.BAN, message);
         }
 
         public static ServerResponse GetOkResponse(string message = "")

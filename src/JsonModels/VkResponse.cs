@@ -55,9 +55,9 @@ namespace Launcher.Extension.JsonModels
             {
                 // owner_id is negative for community walls, so the absolute value gives the club
                 // id, for example -123 gives club123 and wall-123_45.
-                int id2 = Math.Abs(owner_id);
+                int clubId = Math.Abs(owner_id);
 
-                return $"https://vk.com/club{id2}?w=wall-{id2}_{id}";
+                return $"https://vk.com/club{clubId}?w=wall-{clubId}_{id}";
             }
 
             public bool HasTitle()

@@ -234,17 +234,17 @@ namespace Launcher.Extension.Services
 
         private bool IsGameStarted()
         {
-            Process[] processesEft = Process.GetProcessesByName("RustClient");
-            if (processesEft.Any())
+            Process[] gameProcesses = Process.GetProcessesByName("RustClient");
+            if (gameProcesses.Any())
                 throw new GameAlreadyStartedException();
             return false;
         }
 
         private void KillGame()
         {
-            Process[] processesEft = Process.GetProcessesByName("RustClient");
-            if (processesEft.Any())
-                processesEft.First().Kill();
+            Process[] gameProcesses = Process.GetProcessesByName("RustClient");
+            if (gameProcesses.Any())
+                gameProcesses.First().Kill();
         }
 
         private void DownloadFile(string url, string filename)

@@ -23,7 +23,7 @@ namespace Launcher.Extension.Utils
             if (SandBoxie == "Sbi")
                 SandBoxie += "eDll.dll";
 
-            Dictionary<string, string> ComputerInfo = new Dictionary<string, string>();
+            Dictionary<string, string> computerInfo = new Dictionary<string, string>();
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * from Win32_ComputerSystem"))
             {
                 using (var items = searcher.Get())
@@ -33,18 +33,18 @@ namespace Launcher.Extension.Utils
                         string manufacturer = item["Manufacturer"].ToString().ToLower();//производитель
                         string model = item["Model"].ToString();//модель
 
-                        if (!ComputerInfo.ContainsKey(manufacturer))
-                            ComputerInfo.Add(manufacturer, "Manufacturer");
-                        if (!ComputerInfo.ContainsKey(model))
-                            ComputerInfo.Add(model, "Model");
+                        if (!computerInfo.ContainsKey(manufacturer))
+                            computerInfo.Add(manufacturer, "Manufacturer");
+                        if (!computerInfo.ContainsKey(model))
+                            computerInfo.Add(model, "Model");
                     }
                 }
             }
             // A non-zero handle means that module is loaded into this very process, and only then
             // is it added with the value Module.
             if (GetModuleHandle(SandBoxie) != System.IntPtr.Zero)
-                ComputerInfo.Add(SandBoxie, "Module");
-            return ComputerInfo;
+                computerInfo.Add(SandBoxie, "Module");
+            return computerInfo;
         }
     }
 }

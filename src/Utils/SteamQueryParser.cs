@@ -23,13 +23,13 @@ namespace Launcher.Extension.Utils
 
             // One second, counted from here, covers both queries, so a slow info reply leaves less
             // time for the rules.
-            var sor = new CancellationTokenSource(TimeSpan.FromSeconds(1));
-            var ct = sor.Token;
+            var cancellation = new CancellationTokenSource(TimeSpan.FromSeconds(1));
+            var ct = cancellation.Token;
             ct.ThrowIfCancellationRequested();
-            using (ServerQuery serverQueryServer = new ServerQuery())
+            using (ServerQuery serverQuery = new ServerQuery())
             {
-                var queryServer = serverQueryServer.Connect(ipPort);
-                if (!serverQueryServer.IsConnected)
+                var queryServer = serverQuery.Connect(ipPort);
+                if (!serverQuery.IsConnected)
                     return server;
                 List<SteamQueryNet472.Models.Rule> rules = null;
                 SteamQueryNet472.Models.ServerInfo info = null;
